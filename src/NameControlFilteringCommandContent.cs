@@ -152,10 +152,9 @@ namespace NationalInstruments.XNET.Plugin.Refnums
         #region Helper Methods
         private static INameInstanceDataAccessor GetIOControlViewModel(IEnumerable<IViewModel> selection)
         {
-            // Unlike the display filter, this match does not check UdrClass or null InstanceData;
-            // a selected accessor with null InstanceData throws here. Indicators are skipped
-            // because they have no name to configure.
-            return selection.OfType<INameInstanceDataAccessor>().FirstOrDefault(vm => vm.InstanceData.UdrNamespace == "xnet" && SupportsConfiguration(vm as IElementViewModel));
+            // Matches what the display filter matched, the xnet cluster element. Indicators are
+            // skipped because they have no name to configure.
+            return selection.OfType<INameInstanceDataAccessor>().FirstOrDefault(vm => vm.InstanceData != null && vm.InstanceData.UdrNamespace == "xnet" && vm.InstanceData.UdrClass == "XNET Cluster" && SupportsConfiguration(vm as IElementViewModel));
         }
         private static bool SupportsConfiguration(IElementViewModel viewModel)
         {

@@ -29,12 +29,7 @@ namespace NationalInstruments.XNET.Plugin.Tests
 
         private CommandPresentationContext Present(params Design.IViewModel[] selection)
         {
-            var context = new CommandPresentationContext(this.host, selection);
-            foreach (var content in this.host.GetExportedValues<IPushCommandContent>())
-            {
-                content.CreateCommandContentForSelection(context);
-            }
-            return context;
+            return TestData.Present(this.host, selection);
         }
 
         [Fact]

@@ -121,17 +121,10 @@ namespace NationalInstruments.XNET.Plugin.Example
             Select(new[] { Placed.Last() });
         }
 
-        /// <summary>
-        /// Selects the elements and lets each command content push what it shows for them, as the shell does.
-        /// </summary>
         private static void Select(IEnumerable<Placement> elements)
         {
             selection = elements.ToList();
-            pane = new CommandPresentationContext(host, selection.Select(p => (Design.IViewModel)p.Element).ToArray());
-            foreach (var content in host.GetExportedValues<IPushCommandContent>())
-            {
-                content.CreateCommandContentForSelection(pane);
-            }
+            pane = host.Present(selection.Select(p => (Design.IViewModel)p.Element).ToArray());
         }
 
         /// <summary>

@@ -27,18 +27,13 @@ namespace NationalInstruments.XNET.Plugin.Tests
             return new IONameConstantViewModel(new NIType("xnet", udrClass), value, (EditorNameControlProviderBase)provider);
         }
 
-        private CommandPresentationContext Present(params Design.IViewModel[] selection)
-        {
-            return TestData.Present(this.host, selection);
-        }
-
         [Fact]
         public void ItemConstantGetsTheDatabaseComboAndDatabaseConstantOnlyTheButton()
         {
             TestData.Register("Motor", "EngineData");
             TestData.Register("Body", "Doors");
 
-            var context = this.Present(this.Constant("XNET Frame", "Frame1\nMotor"));
+            var context = this.host.Present(this.Constant("XNET Frame", "Frame1\nMotor"));
 
             var combo = context.Find("Select Database");
             var choices = (ChoiceCommandParameter)combo.Parameter;
@@ -51,7 +46,7 @@ namespace NationalInstruments.XNET.Plugin.Tests
             Assert.Equal("Motor", choices.SelectedChoice.Label);
             Assert.Equal("Configuration Pane/XNET I/O Ctl", context.Find("Edit Database").Placement);
 
-            context = this.Present(this.Constant("XNET Database", "Motor"));
+            context = this.host.Present(this.Constant("XNET Database", "Motor"));
             Assert.Null(context.Find("Select Database"));
             Assert.NotNull(context.Find("Edit Database"));
         }
@@ -62,7 +57,7 @@ namespace NationalInstruments.XNET.Plugin.Tests
             TestData.Register("Motor", "EngineData");
             TestData.Register("Body", "Doors");
             var constant = this.Constant("XNET Frame", "Frame1\nMotor");
-            var context = this.Present(constant);
+            var context = this.host.Present(constant);
             var combo = context.Find("Select Database");
 
             ((ChoiceCommandParameter)combo.Parameter).Chosen = "Body";
@@ -79,7 +74,7 @@ namespace NationalInstruments.XNET.Plugin.Tests
             string canFd = TestData.WriteDbc("Body FD-1.x.dbc", true, "Doors");
             string plain = TestData.WriteDbc("Chassis.dbc", false, "Brakes");
             string other = TestData.WriteDbc("Gateway.xml", false);
-            var context = this.Present(this.Constant("XNET Frame", "Frame1\nMotor"));
+            var context = this.host.Present(this.Constant("XNET Frame", "Frame1\nMotor"));
             var combo = context.Find("Select Database");
 
             Browse(context, combo, canFd);
@@ -127,7 +122,7 @@ namespace NationalInstruments.XNET.Plugin.Tests
         {
             string log = Path.Combine(Path.GetDirectoryName(typeof(NixlvApi).Assembly.Location), "editor", "XNetDbEd.log");
             File.Delete(log);
-            var context = this.Present(this.Constant("XNET Frame", value));
+            var context = this.host.Present(this.Constant("XNET Frame", value));
             context.Execute(context.Find("Edit Database"));
             for (int i = 0; i < 100 && !File.Exists(log); i++)
             {

@@ -23,7 +23,7 @@ namespace NationalInstruments.XNET.Plugin.Tests
 
         private (CommandPresentationContext, ShellCommandInstance) AllowUndefinedNames(params Design.IViewModel[] selection)
         {
-            var context = TestData.Present(this.host, selection);
+            var context = this.host.Present(selection);
             return (context, context.Find("Allow undefined names"));
         }
 

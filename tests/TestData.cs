@@ -2,7 +2,6 @@ using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
 using NationalInstruments.Composition;
-using NationalInstruments.Shell;
 using NationalInstruments.XNET.Plugin.Refnums;
 using NationalInstruments.XNET.RunTime.Plugin;
 using Xunit;
@@ -16,19 +15,6 @@ namespace NationalInstruments.XNET.Plugin.Tests
         public static CompositionHost NewHost()
         {
             return new CompositionHost(new AssemblyCatalog(typeof(DatabaseSelectCommandGroup).Assembly));
-        }
-
-        /// <summary>
-        /// Lets each exported command content add what it shows for the selection, as the shell does.
-        /// </summary>
-        public static CommandPresentationContext Present(CompositionHost host, params Design.IViewModel[] selection)
-        {
-            var context = new CommandPresentationContext(host, selection);
-            foreach (var content in host.GetExportedValues<IPushCommandContent>())
-            {
-                content.CreateCommandContentForSelection(context);
-            }
-            return context;
         }
 
         /// <summary>

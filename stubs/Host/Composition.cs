@@ -8,6 +8,8 @@ using System.ComponentModel.Composition.Primitives;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
+using NationalInstruments.Design;
+using NationalInstruments.Shell;
 using NationalInstruments.SourceModel.Persistence;
 using NationalInstruments.VI.SourceModel;
 
@@ -37,6 +39,19 @@ namespace NationalInstruments.Composition
         public IEnumerable<T> GetExportedValues<T>()
         {
             return this.container.GetExportedValues<T>();
+        }
+
+        /// <summary>
+        /// Lets each exported command content push what it shows for the selection, as the shell does.
+        /// </summary>
+        public CommandPresentationContext Present(params IViewModel[] selection)
+        {
+            var context = new CommandPresentationContext(this, selection);
+            foreach (var content in this.GetExportedValues<IPushCommandContent>())
+            {
+                content.CreateCommandContentForSelection(context);
+            }
+            return context;
         }
 
         public NamespaceSchema FindNamespaceSchema(string namespaceName)

@@ -319,6 +319,7 @@ namespace NationalInstruments.XNET.Plugin.Refnums
                     }
                 }
             }
+            openDatabase.Dispose();
 
             var found = DatabaseSelectCommandGroup.This.FindDatabase(databases.Choices, DatabaseSelectCommandGroup.This.selectedCluster);
             if (found != null)

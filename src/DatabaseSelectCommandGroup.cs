@@ -51,23 +51,21 @@ namespace NationalInstruments.XNET.Plugin.Refnums
         /// </summary>
         static DatabaseSelectCommandGroup()
         {
-            var XnetIoCtlCmd = new ShellRelayCommand
+            XnetIoCtl = new ShellRelayCommand
             {
                 UniqueId = "NI.XNET:Command.XNET_IOCtl",
                 LabelTitle = LocalizedRefnumStrings.CmdXNET,
             };
-            XnetIoCtl = XnetIoCtlCmd;
 
-            var SelectDatabaseCmd = new ShellSelectionRelayCommand(SelectDb)
+            SelectDatabase = new ShellSelectionRelayCommand(SelectDb)
             {
                 UniqueId = "NI.XNET:Command.SelectDatabase",
                 LabelTitle = LocalizedRefnumStrings.CmdDatabaseSelect,
                 UIType = "choice",
             };
-            SelectDatabase = SelectDatabaseCmd;
 
 
-            var EditDatabaseCmd = new ShellRelayCommand(CallEditor)
+            EditDatabase = new ShellRelayCommand(CallEditor)
             {
                 UniqueId = "NI.XNET:Command.EditDatabase",
                 LabelTitle = LocalizedRefnumStrings.CmdDatabaseEdit,
@@ -75,7 +73,6 @@ namespace NationalInstruments.XNET.Plugin.Refnums
                 SmallImageSource = ResourceHelpers.LoadImage(typeof(EditorNameControlProvider), "NationalInstruments.XNET.Plugin.Refnums.Resources.XNetDbEd.ico"),
                 UIType = "button",
             };
-            EditDatabase = EditDatabaseCmd;
         }
 
         /// <summary>

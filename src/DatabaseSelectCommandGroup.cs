@@ -190,7 +190,7 @@ namespace NationalInstruments.XNET.Plugin.Refnums
                 return new List<ChoiceCommandParameterChoice>();
             }
 
-            StringBuilder dbListStr = new StringBuilder(((int)size));
+            StringBuilder dbListStr = new StringBuilder((int)size);
             if (this.XnetApi.NixlvGetResources(XNETConnType.XNETConnTypeLocal, 0, XNETRefClass.XNETRefTypeCanFrameDatabase, string.Empty, dbListStr) < 0)
             {
                 return new List<ChoiceCommandParameterChoice>();
@@ -223,7 +223,7 @@ namespace NationalInstruments.XNET.Plugin.Refnums
         private static void CallEditor(ICommandParameter parameter, ICompositionHost host, DocumentEditSite site)
         {
             StringBuilder dlcInstall = new StringBuilder(1024);
-            NixlvApi.XnetGetPath(XNETPathType.XNETPathTypeXnetPlugin, XNETPathSubType.XNETPathSubTypeXnetPluginDlcInstall, dlcInstall, (uint)(((int)dlcInstall.Capacity)));
+            NixlvApi.XnetGetPath(XNETPathType.XNETPathTypeXnetPlugin, XNETPathSubType.XNETPathSubTypeXnetPluginDlcInstall, dlcInstall, (uint)dlcInstall.Capacity);
             string cluster = DatabaseSelectCommandGroup.This.Cluster;
             string editorArgs = !string.IsNullOrEmpty(cluster) && cluster.First() != ':' ? "\"" + cluster.Split('.')[0].Replace("\"", string.Empty) + "\"" : String.Empty;
             System.Diagnostics.Process.Start(dlcInstall + @"editor\XNetDbEd.exe", editorArgs);
